@@ -132,8 +132,6 @@ public class Menu : MonoBehaviour {
 			else {
 				soundsEnabled = false;
 			}
-			
-			SetupSFX ();
 		}
 		
 		// Empty inspector lists are filled from objects tagged MusicSource or EffectSource.
@@ -154,6 +152,7 @@ public class Menu : MonoBehaviour {
 				effectSources [x] = allEffectsSources [x].GetComponent<AudioSource> ();
 			}
 		}
+		SetupSFX ();
 	}
 
 	public void OpenGameInStore (string url){

@@ -262,6 +262,19 @@ public class GameTests {
 	}
 
 	[Fact]
+	public void SavedTogglesComeBackAfterRestart () {
+		Load ();
+		Program.Run ("ToggleMusic");
+		Assert.Contains ("MusicToggle: [musicOff]", Program.Run ("Restart"));
+		Find ();
+		Assert.False (menu.musicSources.Single ().enabled);
+		Program.Run ("ToggleSound");
+		Assert.Contains ("SoundToggle: [soundOff]", Program.Run ("Restart"));
+		Find ();
+		Assert.False (menu.effectSources.Single ().enabled || menu.musicSources.Single ().enabled);
+	}
+
+	[Fact]
 	public void ExitSavesAndReportsABeatenRecordThenQuits () {
 		PlayerPrefs.SetInt ("Record", 10);
 		Load ();
