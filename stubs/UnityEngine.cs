@@ -62,7 +62,6 @@ namespace UnityEngine {
 		}
 
 		internal override bool Dead => destroyed || transform.parent != null && transform.parent.gameObject.Dead;
-		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive (bool value) => active = value;
 		public T GetComponent<T> () => components.OfType<T> ().FirstOrDefault ();
@@ -120,7 +119,6 @@ namespace UnityEngine {
 		}
 
 		public Vector3 eulerAngles {
-			get => rotation.euler;
 			set => rotation = Quaternion.Euler (value.x, value.y, value.z);
 		}
 	}
