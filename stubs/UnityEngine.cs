@@ -132,7 +132,7 @@ namespace UnityEngine {
 		public static Vector3 operator + (Vector3 a, Vector3 b) => new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator - (Vector3 a, Vector3 b) => new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator * (Vector3 a, float d) => new Vector3 (a.x * d, a.y * d, a.z * d);
-		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01 (t);
+		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) => a + (b - a) * Math.Clamp (t, 0, 1);
 	}
 
 	public struct Vector2 {
@@ -152,9 +152,8 @@ namespace UnityEngine {
 	}
 
 	public static class Mathf {
-		public static float Clamp01 (float v) => Math.Clamp (v, 0, 1);
 		public static float Repeat (float t, float length) => t - MathF.Floor (t / length) * length;
-		public static float Lerp (float a, float b, float t) => a + (b - a) * Clamp01 (t);
+		public static float Lerp (float a, float b, float t) => a + (b - a) * Math.Clamp (t, 0, 1);
 		public static float Min (float a, float b) => Math.Min (a, b);
 		public static float Max (float a, float b) => Math.Max (a, b);
 	}
