@@ -25,7 +25,7 @@ public class GameUI : MonoBehaviour {
 			// Fill is fuel over maxFuel, from 0 to 1 while fuel stays within maxFuel.
 			fuelCount.fillAmount = (vehicle.fuel / vehicle.maxFuel);
 		}
-		if (distance) {
+		if (distance && vehicle) {
 			// Distance is the vehicle's z position, shown rounded to whole metres.
 			distance.text = "Distance: " + vehicle.transform.position.z.ToString ("F0")+ " m \nRecord: "+ menu.record.ToString("F0")+ " m";
 		}

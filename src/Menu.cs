@@ -165,6 +165,7 @@ public class Menu : MonoBehaviour {
 
 	public void GameOver (float distance){
 
+		score = (int)distance;
 		if (score >= record) {
 			record = score;
 			PlayerPrefs.SetInt ("Record", record);
@@ -186,8 +187,6 @@ public class Menu : MonoBehaviour {
 		pause.SetActive (false);
 		hud.SetActive (false);
 		gameOver.SetActive (true);
-		// score is set last, so the record check above uses the value left by the previous run.
-		score = (int)distance;
 	}
 
 	public void Pause (){
@@ -311,8 +310,8 @@ public class Menu : MonoBehaviour {
 
 	public void Exit (){
 
-		// Uses a strict comparison, so a score equal to the record is not reported here.
-		if (score > record) {
+		// GameOver already saved a new best as the record, so an equal score is reported too.
+		if (score >= record) {
 			record = score;
 			PlayerPrefs.SetInt ("Record", record);
 			

@@ -158,8 +158,10 @@ public class GameTests {
 		car.fuel = 0.01f;
 		car.transform.position = new Vector3 (0, 0, 5);
 		Assert.StartsWith ("Panels: GameOverPanel", Program.Run ("hold 5"));
-		// A second GameOver would have taken the first one's score as the record.
-		Assert.Equal (0, menu.record);
+		car.transform.position = new Vector3 (0, 0, 9);
+		Program.Run ("hold 1");
+		// A second GameOver would have taken 9 as the record.
+		Assert.Equal (5, menu.record);
 	}
 
 	[Fact]
@@ -170,7 +172,7 @@ public class GameTests {
 		menu.AddMoney (20);
 		GameObject zombie = Put ("ZombieSpawner", 30);
 		string screen = Crash (42);
-		Assert.Contains ("Score: Score: 42 m  Record: 0 m\nCoins: Get: $20 Have: $25", screen);
+		Assert.Contains ("Score: Score: 42 m  Record: 42 m\nCoins: Get: $20 Have: $25", screen);
 		Assert.False (zombie);
 		Time.timeScale = 1;
 		Program.Run ("wait 200");
