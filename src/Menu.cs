@@ -58,7 +58,7 @@ public class Menu : MonoBehaviour {
 		}
 
 		// The map is parented to the camera at its local origin, so it travels with the camera.
-		map = (GameObject)Instantiate (maps [currentMap], transform.position, Quaternion.Euler (0, -90, 0));
+		map = Instantiate (maps [currentMap], transform.position, Quaternion.Euler (0, -90, 0));
 		map.transform.parent = cam;
 		map.transform.localPosition = Vector3.zero;
 
@@ -66,7 +66,7 @@ public class Menu : MonoBehaviour {
 			Destroy (car);
 		}
 		
-		car = (GameObject)Instantiate (cars [currentCar], Vector3.zero, Quaternion.identity);
+		car = Instantiate (cars [currentCar], Vector3.zero, Quaternion.identity);
 		car.transform.eulerAngles = Vector3.zero;
 
 		physics = car.GetComponent<VehiclePhysics> ();

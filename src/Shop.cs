@@ -125,14 +125,14 @@ public class Shop : MonoBehaviour {
 			if (car) {
 				Destroy (car);
 			}
-			car = (GameObject)Instantiate (cars [currentCar], Vector3.zero, transform.rotation);
+			car = Instantiate (cars [currentCar], Vector3.zero, transform.rotation);
 		}
 		if (mapsUnlocked [currentMap]) {
 			PlayerPrefs.SetInt ("Map", currentMap);
 			if (map) {
 				Destroy (map);
 			}
-			map = (GameObject)Instantiate (maps [currentMap], transform.position, transform.rotation);
+			map = Instantiate (maps [currentMap], transform.position, transform.rotation);
 			map.transform.parent = cam;
 			map.transform.localPosition = Vector3.zero;
 		}
