@@ -178,9 +178,9 @@ public class Menu : MonoBehaviour {
 			// Stops pending Spawn calls; Rew schedules them again.
 			s.CancelInvoke();
 		}
-		Zombie[] z = FindObjectsOfType<Zombie>();
-		foreach (Zombie zz in z) {
-			Destroy (zz.gameObject);
+		Zombie[] zombies = FindObjectsOfType<Zombie>();
+		foreach (Zombie zombie in zombies) {
+			Destroy (zombie.gameObject);
 		}
 
 		menu.SetActive (false);
