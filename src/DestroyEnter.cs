@@ -4,8 +4,7 @@ public class DestroyEnter : MonoBehaviour {
 
 	void OnTriggerEnter (Collider other){
 		if (other) {
-			Transform targetParent;
-			targetParent = FindParent (other.transform);
+			Transform targetParent = FindParent (other.transform);
 			// Destroys the topmost parent of whatever enters, not just the touching collider.
 			Destroy (targetParent.gameObject);
 		}

@@ -22,10 +22,8 @@ public class Shadow : MonoBehaviour {
 		// The shadow stays at height 0.4 and tracks the vehicle's z.
 		pos.y = 0.4f;
 		myTransform.position = pos;
-		float val;
 		float distance = target.position.y - myTransform.position.y;
 		// Alpha is 1 minus the height gap: 0.5 at a vehicle height of 0.9, and 0 from 1.4 up.
-		val = (1 - (distance));
-		sprite.color = new Color (sprite.color.r, sprite.color.g, sprite.color.b, val);
+		sprite.color = new Color (sprite.color.r, sprite.color.g, sprite.color.b, 1 - distance);
 	}
 }
